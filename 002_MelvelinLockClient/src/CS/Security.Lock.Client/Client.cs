@@ -1,0 +1,234 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.InteropServices;
+using System.Net.NetworkInformation;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Melvelin.Security.TcpCommiunicator;
+using Melvelin.Security;
+
+namespace Melvelin.Security.Lock
+{
+	public class Client
+	{
+		private ServerCommunicator _serverCommunicator;
+		private string _ip;
+		private int _port;
+		private Dictionary<Guid, CommandEventArgs> _requests = new Dictionary<Guid, CommandEventArgs>();
+
+		private int _timeout = 5000;
+		public int Timeout
+		{
+			get
+			{
+				return this._timeout;
+			}
+			set
+			{
+				this._timeout = value;
+			}
+		}
+
+		public event EventHandler<EventArgs> ServerConnected;
+		public event EventHandler<EventArgs> ServerDisconnected;
+		public event EventHandler<CommandEventArgs> MessageReceived;
+
+		public Client()
+		{
+		}
+
+		public bool InitClient(string ip, int port)
+		{
+            this._ip = ip;
+            this._port = port;
+            if (this._serverCommunicator == null)
+            {
+                this._serverCommunicator = new ServerCommunicator(ip, port);
+            }
+
+            this._serverCommunicator.MessageReceived += new EventHandler<CommandEventArgs>(this.ServerCommunicator_MessageReceived);
+            this._serverCommunicator.Connected += new EventHandler<EventArgs>(this.ServerCommunicator_ServerConnected);
+            this._serverCommunicator.Disconnected += new EventHandler<EventArgs>(this.ServerCommunicator_ServerDisconnected);
+
+            return true;
+        }
+
+		public void Stop()
+		{
+			this._serverCommunicator.Stop();
+			this._serverCommunicator = null;
+		}
+
+		public async Task<bool> Handshake(string username)
+		{
+			JObject data = new JObject();
+			JObject jObject = data;
+			jObject["username"] = username;
+			return await this.SendRequest<bool>(Subjects.System_Authentication_Handshake, data);
+		}
+
+		public async Task<string> GetVersion()
+		{
+			return await this.SendRequest<string>(Subjects.Lock_Server_GetVersion);
+		}
+
+		public async Task<string> GetKey()
+		{
+			return await this.SendRequest<string>(Subjects.Lock_GetKey);
+		}
+
+		public async Task<List<LockInfo>> GetLocks()
+		{
+			return await this.SendRequest<List<LockInfo>>(Subjects.Lock_GetLocks);
+		}
+
+		public async Task<string[]> GetOwners()
+		{
+			return await this.SendRequest<string[]>(Subjects.Lock_GetOwners);
+		}
+
+		public async Task<bool> CheckHasMelvelinLock()
+		{
+            return await this.SendRequest<bool>(Subjects.Lock_CheckHasMelvelinLock);
+        }
+
+		public async Task<LoginInfo> Login(LoginRequest request)
+		{
+            return await this.SendRequest<LoginInfo>(Subjects.Lock_Login, request);
+        }
+
+		public async Task<List<UserLogin>> GetLogins(GetLoginsRequest request)
+		{
+			return await this.SendRequest<List<UserLogin>>(Subjects.Lock_GetLogins, request);
+		}
+
+		public async Task<bool> DeleteLogin(DeleteLoginRequest request)
+		{
+			return await this.SendRequest<bool>(Subjects.Lock_DeleteLogin, request);
+		}
+
+		private async Task<T> SendRequest<T>(Subjects subject)
+		{
+			T subject2 = default(T);
+			Message message = new Message()
+			{
+				Subject = (int)subject,
+				Type = 1
+			};
+			Message message1 = await this.SendMessage(message, this._timeout);
+			if (message1 != null)
+			{
+				subject2 = JsonConvert.DeserializeObject<T>(message1.Data);
+			}
+			return subject2;
+		}
+
+		private async Task<T> SendRequest<T>(Subjects subject, object data)
+		{
+			T subject2 = default(T);
+			Message message = new Message()
+			{
+				Subject = (int)subject,
+				Type = 1,
+				Data = data.ToJSONString()
+			};
+			Message message1 = await this.SendMessage(message, this._timeout);
+			if (message1 != null)
+			{
+				subject2 = JsonConvert.DeserializeObject<T>(message1.Data);
+			}
+			return subject2;
+		}
+
+		private async Task<Guid> SendMessage(Message message)
+		{
+            bool flag = await this._serverCommunicator.SendMessage(message);
+            Guid subject;
+            if (flag)
+            {
+                subject = this._serverCommunicator.LastCommandId;
+            }
+            else
+            {
+                subject = Guid.Empty;
+            }
+            return subject;
+		}
+
+		private async Task<Message> SendMessage(Message message, int timeout)
+		{
+			Task<Message> subject = default(Task<Message>);
+			try
+			{
+				CommandEventArgs response = await this.GetResponse(await this.SendMessage(message));
+				subject = Task.FromResult<Message>(response.Command);
+			}
+			catch
+			{
+				Console.WriteLine("request timed out");
+				subject = Task.FromResult<Message>(null);
+			}
+			return await subject;
+		}
+
+		private async Task<CommandEventArgs> GetResponse(Guid id)
+		{
+			this._requests[id] = null;
+			CommandEventArgs result = null;
+			Task task = Task.Run(delegate
+            {
+                while (this._requests[id] == null)
+                {
+                    Task.Yield();
+                }
+
+                result = this._requests[id];
+            });
+			await this.Wait(task, this._timeout);
+			this._requests.Remove(id);
+			Task<CommandEventArgs> commandEventArg = Task.FromResult<CommandEventArgs>(result);
+			return await commandEventArg;
+		}
+
+		private async Task Wait(Task task, int timeout)
+		{
+			await Task.WhenAny(new Task[] { task, Task.Delay(timeout) });
+		}
+
+		private void ServerCommunicator_ServerConnected(object sender, EventArgs e)
+		{
+			if (this.ServerConnected != null)
+			{
+				this.ServerConnected(this, e);
+			}
+		}
+
+		private void ServerCommunicator_ServerDisconnected(object sender, EventArgs e)
+		{
+			if (this.ServerDisconnected != null)
+			{
+				this.ServerDisconnected(null, null);
+			}
+			this._requests.Clear();
+		}
+
+		private void ServerCommunicator_MessageReceived(object sender, CommandEventArgs e)
+		{
+			if (e.Command.ReceiveId == Guid.Empty)
+			{
+				if (this.MessageReceived != null)
+				{
+					this.MessageReceived(this, e);
+				}
+			}
+			else if (this._requests.ContainsKey(e.Command.ReceiveId))
+			{
+				this._requests[e.Command.ReceiveId] = e;
+			}
+		}
+	}
+}

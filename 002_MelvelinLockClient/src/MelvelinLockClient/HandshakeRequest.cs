@@ -1,0 +1,6 @@
+namespace Melvelin.Security.Lock;
+
+public class HandshakeRequest
+{
+	public string Username { get; set; }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Melvelin.Security.Lock;
+
+public class LockClientRequestException : Exception
+{
+	public int ErrorCode { get; }
+}
