@@ -3,7 +3,8 @@ namespace Melvelin.Security.TcpCommiunicator
     public enum MessageType
     {
         Request,
-        Response
+        Response,
+        Handshake
     }
 
     public enum Status

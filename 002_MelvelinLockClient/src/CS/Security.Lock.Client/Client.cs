@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using System.Runtime.Remoting.Messaging;
 using System.Runtime.InteropServices;
 using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;
@@ -51,15 +50,15 @@ namespace Melvelin.Security.Lock
             }
 
             this._serverCommunicator.MessageReceived += new EventHandler<CommandEventArgs>(this.ServerCommunicator_MessageReceived);
-            this._serverCommunicator.Connected += new EventHandler<EventArgs>(this.ServerCommunicator_ServerConnected);
-            this._serverCommunicator.Disconnected += new EventHandler<EventArgs>(this.ServerCommunicator_ServerDisconnected);
+            this._serverCommunicator.ServerConnected += new EventHandler(this.ServerCommunicator_ServerConnected);
+            this._serverCommunicator.ServerDisconnected += new EventHandler(this.ServerCommunicator_ServerDisconnected);
 
             return true;
         }
 
 		public void Stop()
 		{
-			this._serverCommunicator.Stop();
+			this._serverCommunicator.Disconnect();
 			this._serverCommunicator = null;
 		}
 
@@ -68,47 +67,47 @@ namespace Melvelin.Security.Lock
 			JObject data = new JObject();
 			JObject jObject = data;
 			jObject["username"] = username;
-			return await this.SendRequest<bool>(Subjects.System_Authentication_Handshake, data);
+			return await this.SendRequest<bool>(Subjects.Handshake, data);
 		}
 
 		public async Task<string> GetVersion()
 		{
-			return await this.SendRequest<string>(Subjects.Lock_Server_GetVersion);
+			return await this.SendRequest<string>(Subjects.GetVersion);
 		}
 
 		public async Task<string> GetKey()
 		{
-			return await this.SendRequest<string>(Subjects.Lock_GetKey);
+			return await this.SendRequest<string>(Subjects.GetKey);
 		}
 
 		public async Task<List<LockInfo>> GetLocks()
 		{
-			return await this.SendRequest<List<LockInfo>>(Subjects.Lock_GetLocks);
+			return await this.SendRequest<List<LockInfo>>(Subjects.GetLocks);
 		}
 
 		public async Task<string[]> GetOwners()
 		{
-			return await this.SendRequest<string[]>(Subjects.Lock_GetOwners);
+			return await this.SendRequest<string[]>(Subjects.GetOwners);
 		}
 
 		public async Task<bool> CheckHasMelvelinLock()
 		{
-            return await this.SendRequest<bool>(Subjects.Lock_CheckHasMelvelinLock);
+            return await this.SendRequest<bool>(Subjects.CheckHasMelvelinLock);
         }
 
 		public async Task<LoginInfo> Login(LoginRequest request)
 		{
-            return await this.SendRequest<LoginInfo>(Subjects.Lock_Login, request);
+            return await this.SendRequest<LoginInfo>(Subjects.Login, request);
         }
 
 		public async Task<List<UserLogin>> GetLogins(GetLoginsRequest request)
 		{
-			return await this.SendRequest<List<UserLogin>>(Subjects.Lock_GetLogins, request);
+			return await this.SendRequest<List<UserLogin>>(Subjects.GetLogins, request);
 		}
 
 		public async Task<bool> DeleteLogin(DeleteLoginRequest request)
 		{
-			return await this.SendRequest<bool>(Subjects.Lock_DeleteLogin, request);
+			return await this.SendRequest<bool>(Subjects.DeleteLogin, request);
 		}
 
 		private async Task<T> SendRequest<T>(Subjects subject)
@@ -116,13 +115,13 @@ namespace Melvelin.Security.Lock
 			T subject2 = default(T);
 			Message message = new Message()
 			{
-				Subject = (int)subject,
-				Type = 1
+				Subject = subject.ToString(),
+				MessageType = MessageType.Request
 			};
 			Message message1 = await this.SendMessage(message, this._timeout);
 			if (message1 != null)
 			{
-				subject2 = JsonConvert.DeserializeObject<T>(message1.Data);
+				subject2 = JsonConvert.DeserializeObject<T>((string)message1.Data);
 			}
 			return subject2;
 		}
@@ -132,21 +131,21 @@ namespace Melvelin.Security.Lock
 			T subject2 = default(T);
 			Message message = new Message()
 			{
-				Subject = (int)subject,
-				Type = 1,
+				Subject = subject.ToString(),
+				MessageType = MessageType.Request,
 				Data = data.ToJSONString()
 			};
 			Message message1 = await this.SendMessage(message, this._timeout);
 			if (message1 != null)
 			{
-				subject2 = JsonConvert.DeserializeObject<T>(message1.Data);
+				subject2 = JsonConvert.DeserializeObject<T>((string)message1.Data);
 			}
 			return subject2;
 		}
 
 		private async Task<Guid> SendMessage(Message message)
 		{
-            bool flag = await this._serverCommunicator.SendMessage(message);
+            bool flag = await this._serverCommunicator.Send(message);
             Guid subject;
             if (flag)
             {
@@ -165,7 +164,7 @@ namespace Melvelin.Security.Lock
 			try
 			{
 				CommandEventArgs response = await this.GetResponse(await this.SendMessage(message));
-				subject = Task.FromResult<Message>(response.Command);
+				subject = Task.FromResult<Message>(response.Message);
 			}
 			catch
 			{
@@ -218,16 +217,16 @@ namespace Melvelin.Security.Lock
 
 		private void ServerCommunicator_MessageReceived(object sender, CommandEventArgs e)
 		{
-			if (e.Command.ReceiveId == Guid.Empty)
+			if (e.Message.RequestId == Guid.Empty)
 			{
 				if (this.MessageReceived != null)
 				{
 					this.MessageReceived(this, e);
 				}
 			}
-			else if (this._requests.ContainsKey(e.Command.ReceiveId))
+			else if (this._requests.ContainsKey(e.Message.RequestId))
 			{
-				this._requests[e.Command.ReceiveId] = e;
+				this._requests[e.Message.RequestId] = e;
 			}
 		}
 	}

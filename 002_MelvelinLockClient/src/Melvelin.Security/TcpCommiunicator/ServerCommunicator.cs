@@ -16,6 +16,7 @@ namespace Melvelin.Security.TcpCommiunicator
         public event EventHandler ServerConnected;
         public event EventHandler ServerDisconnected;
         public event EventHandler<CommandEventArgs> MessageReceived;
+        public Guid LastCommandId { get; private set; }
         public ServerCommunicator(string ip, int port) { }
 
         #region methods
@@ -56,6 +57,7 @@ namespace Melvelin.Security.TcpCommiunicator
                 return false;
             }
 
+            LastCommandId = message.Id;
             return await _client.SendAsync(JsonConvert.SerializeObject(message));
         }
         #endregion

@@ -5,7 +5,7 @@ namespace Melvelin.Security.TcpCommiunicator
 {
     internal sealed partial class Utilities
     {
-        private static Cryptography.AESCrypto _aes;
+        private static Cryptography.AESCrypto _aes = new Cryptography.AESCrypto();
 
         public static string GenerateToken()
         {
@@ -13,13 +13,18 @@ namespace Melvelin.Security.TcpCommiunicator
         }
         public static string EncryptString(string textToCrypt)
         {
-            return Melvelin.Security.Cryptography.CryptographyBase.Encrypt(textToCrypt, GetCryptoKey());
+            return _aes.Encrypt(textToCrypt);
         }
         public static string DecryptString(string textToDecrypt)
         {
-            return Melvelin.Security.Cryptography.CryptographyBase.Decrypt(textToDecrypt, GetCryptoKey());
+            return _aes.Decrypt(textToDecrypt);
         }
 
-        private static bool _cryptoEnabled => DataStore.DataStore.CryptoEnabled;
+        private static bool _cryptoEnabled => Settings.CryptoEnabled;
+
+        private static System.DateTime GetTimestamp()
+        {
+            return System.DateTime.Now;
+        }
     }
 }

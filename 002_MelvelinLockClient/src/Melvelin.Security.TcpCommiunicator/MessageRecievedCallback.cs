@@ -1,0 +1,4 @@
+namespace Melvelin.Security.TcpCommiunicator
+{
+    public delegate void MessageRecievedCallback(Message message);
+}
