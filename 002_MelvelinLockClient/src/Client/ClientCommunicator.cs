@@ -46,17 +46,23 @@ namespace Melvelin.Security.TcpCommiunicator
 
         public bool StartServer()
         {
+            _server = new WatsonWsServer(_ip, _port);
+            _server.ClientConnected += WatsonWsServer_ClientConnected;
+            _server.ClientDisconnected += WatsonWsServer_ClientDisconnected;
+            _server.MessageReceived += WatsonWsServer_MessageReceived;
+            _server.Start();
             return true;
         }
 
         public bool StopServer()
         {
+            _server?.Stop();
             return true;
         }
 
         public bool IsServerRunning()
         {
-            return true;
+            return _server != null && _server.IsListening;
         }
 
         public async Task Send(Message message, string username)

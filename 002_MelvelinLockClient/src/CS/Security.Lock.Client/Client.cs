@@ -53,7 +53,7 @@ namespace Melvelin.Security.Lock
             this._serverCommunicator.ServerConnected += new EventHandler(this.ServerCommunicator_ServerConnected);
             this._serverCommunicator.ServerDisconnected += new EventHandler(this.ServerCommunicator_ServerDisconnected);
 
-            return true;
+            return this._serverCommunicator.Connect();
         }
 
 		public void Stop()
@@ -115,6 +115,7 @@ namespace Melvelin.Security.Lock
 			T subject2 = default(T);
 			Message message = new Message()
 			{
+				Id = Guid.NewGuid(),
 				Subject = subject.ToString(),
 				MessageType = MessageType.Request
 			};
@@ -131,6 +132,7 @@ namespace Melvelin.Security.Lock
 			T subject2 = default(T);
 			Message message = new Message()
 			{
+				Id = Guid.NewGuid(),
 				Subject = subject.ToString(),
 				MessageType = MessageType.Request,
 				Data = data.ToJSONString()

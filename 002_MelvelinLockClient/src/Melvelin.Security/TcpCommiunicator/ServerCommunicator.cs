@@ -17,7 +17,7 @@ namespace Melvelin.Security.TcpCommiunicator
         public event EventHandler ServerDisconnected;
         public event EventHandler<CommandEventArgs> MessageReceived;
         public Guid LastCommandId { get; private set; }
-        public ServerCommunicator(string ip, int port) { }
+        public ServerCommunicator(string ip, int port) { _ip = ip; _port = port; }
 
         #region methods
         protected virtual void OnServerConnected() { ServerConnected?.Invoke(this, EventArgs.Empty); }
@@ -25,11 +25,16 @@ namespace Melvelin.Security.TcpCommiunicator
         protected virtual void OnMessageReceived(CommandEventArgs e) { MessageReceived?.Invoke(this, e); }
         public bool Connect()
         {
-            return true;
+            _client = new WatsonWsClient(_ip, _port);
+            _client.ServerConnected += WatsonWsClient_ServerConnected;
+            _client.ServerDisconnected += WatsonWsClient_ServerDisconnected;
+            _client.MessageReceived += WatsonWsClient_MessageReceived;
+            return _client.Start();
         }
 
         public bool Disconnect()
         {
+            _client?.Stop();
             return true;
         }
 
