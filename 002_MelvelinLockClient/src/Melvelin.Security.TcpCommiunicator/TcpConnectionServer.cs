@@ -20,7 +20,7 @@ namespace Melvelin.Security.TcpCommiunicator
 
         public void StartServer()
         {
-            _listener = new TcpListener(_port);
+            _listener = new TcpListener(System.Net.IPAddress.Parse(_ip), _port);
             System.Threading.Thread thread = new System.Threading.Thread(async () => await ServerListenerAsync());
             thread.Start();
         }
@@ -35,7 +35,15 @@ namespace Melvelin.Security.TcpCommiunicator
             _listener.Start();
             while (true)
             {
-                TcpClient client = await _listener.AcceptTcpClientAsync();
+                TcpClient client;
+                try
+                {
+                    client = await _listener.AcceptTcpClientAsync();
+                }
+                catch (SocketException)
+                {
+                    return; // StopServer stopped the listener
+                }
                 using (NetworkStream networkStream = client.GetStream())
                 {
                     byte[] buffer = new byte[0x4000];
