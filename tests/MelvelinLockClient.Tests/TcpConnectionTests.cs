@@ -9,16 +9,26 @@ namespace Melvelin.Security.Tests;
 
 public class TcpConnectionTests
 {
+	private readonly TcpConnectionServer _server = new TcpConnectionServer();
+	private readonly TcpConnectionClient _client = new TcpConnectionClient();
+
+	public TcpConnectionTests()
+	{
+		int port = Ports.Free();
+		this._server.InitTcpConnection("127.0.0.1", port);
+		this._client.InitTcpConnection("127.0.0.1", port);
+	}
+
 	/// <summary>
 	/// StartServer listens on a thread of its own: a connection refused before it does is tried again.
 	/// </summary>
-	private static async Task<Message> SendWhenListening(TcpConnectionClient client, Message message)
+	private async Task<Message> SendWhenListening(Message message)
 	{
 		for (int attempt = 1; ; attempt++)
 		{
 			try
 			{
-				return await client.SendAndReceive(message);
+				return await this._client.SendAndReceive(message);
 			}
 			catch (SocketException) when (attempt < 50)
 			{
@@ -30,18 +40,13 @@ public class TcpConnectionTests
 	[Fact]
 	public async Task ServerRaisesTheMessageAndAnswersWithIt()
 	{
-		int port = Ports.Free();
-		TcpConnectionServer server = new TcpConnectionServer();
-		server.InitTcpConnection("127.0.0.1", port);
 		Message received = null;
-		server.MessageRecieved += message => received = message;
-		server.StartServer();
-		TcpConnectionClient client = new TcpConnectionClient();
-		client.InitTcpConnection("127.0.0.1", port);
+		this._server.MessageRecieved += message => received = message;
+		this._server.StartServer();
 		Message request = new Message { Id = Guid.NewGuid(), Subject = "GetVersion", Data = "1.4", SenderID = Guid.NewGuid() };
 
-		Message response = await SendWhenListening(client, request);
-		server.StopServer();
+		Message response = await this.SendWhenListening(request);
+		this._server.StopServer();
 
 		Assert.Equal(request.Id, received.Id);
 		Assert.Equal(MessageType.Response, response.MessageType);
@@ -54,20 +59,15 @@ public class TcpConnectionTests
 	[Fact]
 	public async Task StopServerLeavesTheProcessAndTheServerStartsAgain()
 	{
-		int port = Ports.Free();
-		TcpConnectionServer server = new TcpConnectionServer();
-		server.InitTcpConnection("127.0.0.1", port);
-		TcpConnectionClient client = new TcpConnectionClient();
-		client.InitTcpConnection("127.0.0.1", port);
 		Message request = new Message { Id = Guid.NewGuid(), Subject = "GetVersion" };
 
-		server.StartServer();
-		await SendWhenListening(client, request);
-		server.StopServer();
+		this._server.StartServer();
+		await this.SendWhenListening(request);
+		this._server.StopServer();
 		await Task.Delay(200);
-		server.StartServer();
-		Message response = await SendWhenListening(client, request);
-		server.StopServer();
+		this._server.StartServer();
+		Message response = await this.SendWhenListening(request);
+		this._server.StopServer();
 
 		Assert.Equal(MessageType.Response, response.MessageType);
 	}
