@@ -59,7 +59,7 @@ internal partial class Encryption
             BinaryFormatter bf = new BinaryFormatter();
             using (MemoryStream ms = new MemoryStream())
             {
-                bf.Serialize(ms, (object)obj);
+                bf.Serialize(ms, obj);
 
                 return this.EncryptArray(ms.ToArray());
             }
@@ -84,7 +84,7 @@ internal partial class Encryption
             bf.Binder = new SimpleTypesBinder();
             using (MemoryStream ms = new MemoryStream(dencArray))
             {
-                return (object)bf.Deserialize(ms);
+                return bf.Deserialize(ms);
             }
         }
         catch (System.Exception exception)

@@ -65,8 +65,7 @@ namespace Melvelin.Security.Lock
 		public async Task<bool> Handshake(string username)
 		{
 			JObject data = new JObject();
-			JObject jObject = data;
-			jObject["username"] = username;
+			data["username"] = username;
 			return await this.SendRequest<bool>(Subjects.Handshake, data);
 		}
 
@@ -112,24 +111,24 @@ namespace Melvelin.Security.Lock
 
 		private async Task<T> SendRequest<T>(Subjects subject)
 		{
-			T subject2 = default(T);
+			T result = default(T);
 			Message message = new Message()
 			{
 				Id = Guid.NewGuid(),
 				Subject = subject.ToString(),
 				MessageType = MessageType.Request
 			};
-			Message message1 = await this.SendMessage(message, this._timeout);
-			if (message1 != null)
+			Message response = await this.SendMessage(message, this._timeout);
+			if (response != null)
 			{
-				subject2 = JsonConvert.DeserializeObject<T>((string)message1.Data);
+				result = JsonConvert.DeserializeObject<T>((string)response.Data);
 			}
-			return subject2;
+			return result;
 		}
 
 		private async Task<T> SendRequest<T>(Subjects subject, object data)
 		{
-			T subject2 = default(T);
+			T result = default(T);
 			Message message = new Message()
 			{
 				Id = Guid.NewGuid(),
@@ -137,43 +136,43 @@ namespace Melvelin.Security.Lock
 				MessageType = MessageType.Request,
 				Data = data.ToJSONString()
 			};
-			Message message1 = await this.SendMessage(message, this._timeout);
-			if (message1 != null)
+			Message response = await this.SendMessage(message, this._timeout);
+			if (response != null)
 			{
-				subject2 = JsonConvert.DeserializeObject<T>((string)message1.Data);
+				result = JsonConvert.DeserializeObject<T>((string)response.Data);
 			}
-			return subject2;
+			return result;
 		}
 
 		private async Task<Guid> SendMessage(Message message)
 		{
-            bool flag = await this._serverCommunicator.Send(message);
-            Guid subject;
-            if (flag)
+            bool sent = await this._serverCommunicator.Send(message);
+            Guid id;
+            if (sent)
             {
-                subject = this._serverCommunicator.LastCommandId;
+                id = this._serverCommunicator.LastCommandId;
             }
             else
             {
-                subject = Guid.Empty;
+                id = Guid.Empty;
             }
-            return subject;
+            return id;
 		}
 
 		private async Task<Message> SendMessage(Message message, int timeout)
 		{
-			Task<Message> subject = default(Task<Message>);
+			Message result;
 			try
 			{
 				CommandEventArgs response = await this.GetResponse(await this.SendMessage(message));
-				subject = Task.FromResult<Message>(response.Message);
+				result = response.Message;
 			}
 			catch
 			{
 				Console.WriteLine("request timed out");
-				subject = Task.FromResult<Message>(null);
+				result = null;
 			}
-			return await subject;
+			return result;
 		}
 
 		private async Task<CommandEventArgs> GetResponse(Guid id)
@@ -191,8 +190,7 @@ namespace Melvelin.Security.Lock
             });
 			await this.Wait(task, this._timeout);
 			this._requests.Remove(id);
-			Task<CommandEventArgs> commandEventArg = Task.FromResult<CommandEventArgs>(result);
-			return await commandEventArg;
+			return result;
 		}
 
 		private async Task Wait(Task task, int timeout)
