@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using System;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 
@@ -40,9 +41,9 @@ namespace Melvelin.Security.TcpCommiunicator
                 {
                     client = await _listener.AcceptTcpClientAsync();
                 }
-                catch (SocketException)
+                catch (Exception exception) when (exception is SocketException || exception is InvalidOperationException)
                 {
-                    return; // StopServer stopped the listener
+                    return; // StopServer stopped the listener, while or before it accepted
                 }
                 using (NetworkStream networkStream = client.GetStream())
                 {
